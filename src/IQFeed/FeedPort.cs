@@ -10,7 +10,7 @@ namespace OneUnified.IQFeed {
 	/// One TCP connection to a port of the feed, shared by IQFeed and IQFeedLevelII: the w and r
 	/// commands, each symbol's handlers and the loop that reads the feed's lines on a background
 	/// thread. Lines of the port's own type are handed to Dispatch with the handlers of their symbol,
-	/// under the lock that StopWatch takes, so a handler gets no call once StopWatch has returned.
+	/// under the lock that StopWatch and ClosePort take, so a handler gets no call once either has returned.
 	/// </summary>
 	public abstract class FeedPort<THandler> where THandler : Delegate {
 		private readonly string lineType;
@@ -79,7 +79,7 @@ namespace OneUnified.IQFeed {
 					THandler handlers;
 					if (fields[0] != lineType || fields.Length < 2) continue;
 					lock (watches) {
-						if (watches.TryGetValue(fields[1], out handlers)) Dispatch(fields, handlers);
+						if (client != null && watches.TryGetValue(fields[1], out handlers)) Dispatch(fields, handlers);
 					}
 				}
 			} catch (IOException) {

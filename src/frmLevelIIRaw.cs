@@ -125,6 +125,7 @@ namespace ticker {
 				if(components != null) {
 					components.Dispose();
 				}
+				l2port.Close();
 			}
 			base.Dispose( disposing );
 		}

@@ -229,9 +229,14 @@ namespace ticker {
         /// </summary>
         private void btnDisconnect_Click(object sender, EventArgs e) {
             iqf.Disconnect();
+            l2port.Close();
 
             btnConnect.Enabled = true;
             btnDisconnect.Enabled = false;
+
+            btnL2View1.Enabled = false;
+            btnL2View2.Enabled = false;
+            btnStartTape.Enabled = false;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Threading;
 using System.Windows.Forms;
 using OneUnified.IQFeed.Forms;
@@ -32,6 +33,10 @@ public class TickerTests : IDisposable {
 		return lv.Items.Cast<ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray();
 	}
 
+	static int Level2Connections() {
+		return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == 9200 && c.State == TcpState.Established);
+	}
+
 	static string Status(frmTapeSkills main) {
 		return Find<StatusStrip>(main, "statusBar").Items[0].Text;
 	}
@@ -59,9 +64,10 @@ public class TickerTests : IDisposable {
 	}
 
 	[Fact]
-	public void ConnectEnablesViewersAndDisconnectEndsLevel1() {
+	public void ConnectEnablesViewersAndDisconnectEndsTheFeed() {
 		frmTapeSkills main = new frmTapeSkills();
 		main.Show();
+		int level2 = Level2Connections();
 		string[] viewers = {"btnStartTape", "btnL2View1", "btnL2View2", "btnDisconnect"};
 		Assert.True(Find<Button>(main, "btnConnect").Enabled);
 		Assert.All(viewers, b => Assert.False(Find<Button>(main, b).Enabled));
@@ -75,7 +81,7 @@ public class TickerTests : IDisposable {
 		Pump(() => tape.Items.Count > 0);
 		Find<Button>(main, "btnDisconnect").PerformClick();
 		Assert.True(Find<Button>(main, "btnConnect").Enabled);
-		Assert.False(Find<Button>(main, "btnDisconnect").Enabled);
+		Assert.All(viewers, b => Assert.False(Find<Button>(main, b).Enabled));
 		Pump(() => false, 300);
 		int rows = tape.Items.Count;
 		Pump(() => false, 1500);
@@ -84,10 +90,12 @@ public class TickerTests : IDisposable {
 
 		Find<Button>(main, "btnConnect").PerformClick();
 		Assert.Equal(MsftTape, Await(Open<frmTape>(main, "btnStartTape").lvTape, MsftTape));
+		Assert.Equal(level2 + 1, Level2Connections());
 	}
 
 	[Fact]
-	public void RawLevelIIShowsNewestFirstUntilStopWatch() {
+	public void RawLevelIIShowsNewestFirstUntilStopWatchOrClose() {
+		int level2 = Level2Connections();
 		frmLevelIIRaw raw = new frmLevelIIRaw();
 		raw.Show();
 		raw.StartWatch("MSFT");
@@ -107,6 +115,10 @@ public class TickerTests : IDisposable {
 		Pump(() => false, 1500);
 		Assert.Equal(rows, shown());
 		Assert.True(rows < 10);
+
+		raw.Close();
+		Pump(() => Level2Connections() == level2, 1000);
+		Assert.Equal(level2, Level2Connections());
 	}
 
 	[Fact]

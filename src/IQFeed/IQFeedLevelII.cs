@@ -51,6 +51,10 @@ namespace OneUnified.IQFeed {
 			OpenPort(9200);
 		}
 
+		public void Close() {
+			ClosePort();
+		}
+
 		protected override void Dispatch(string[] fields, LevelIIUpdateMessageHandler handlers) {
 			handlers(this, new LevelIIUpdateMessageEventArgs(new LevelIIUpdateMessage(fields)));
 		}
